@@ -10,6 +10,21 @@ using System.Runtime.InteropServices; // DLLImport
 namespace SerialServerManager
 {
     /// <summary>
+    /// The operating systems GetComputerOSVersion tells apart.
+    /// </summary>
+    public enum OSVersion
+    {
+        Windows98,
+        WindowsME,
+        WindowsNT,
+        Windows2000,
+        WindowsXP,
+        Windows2003,
+        WindowsVista,
+        Other
+    }
+
+    /// <summary>
     /// Reads the OS version, the network adapters and the serial port names. The port methods all
     /// fill one static list.
     /// </summary>

@@ -1,7 +1,6 @@
 using System;
 using SerialServerManager.Messages;
 using System.IO;
-using SerialServerManager.Errors;
 using System.ComponentModel;
 
 namespace SerialServerManager

@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
-using SerialServerManager.UI.Helpers;
-using SerialServerManager.RemoteDevice;
 using SerialServerManager.UI;
 using Microsoft.Win32;
 using System.Threading;
 using System.Runtime.InteropServices;
-using SerialServerManager.UI.Controls;
 using System.ComponentModel;
 
 namespace SerialServerManager
