@@ -265,7 +265,7 @@ namespace SerialServerManager
 							0,
 							buff.Length));
 
-						RaiseError(3);
+						RaiseError(7);
 						continue;
 					}
 

@@ -137,6 +137,23 @@ namespace SerialServerManager
         }
     }
 
+    /// <summary>
+    /// Where to search: every serial port, one serial port, every network, one IP address, or
+    /// through the connection point of a known device.
+    /// </summary>
+    public enum SearchOption
+    {
+        AllSerial,
+        CertainSerial,
+        AllIp,
+        CertainIp,
+        ConnectionPoint
+    }
+
+    public delegate void StartSearchEventHandler(object sender, StartSearchEventArgs e);
+    public delegate void BeforeSearchOneEventHandler(object sender, BeforeSearchOneEventArgs e);
+    public delegate void FoundEventHandler(object sender, FoundEventArgs e);
+
 	/// <summary>
 	/// Represents a search in the ethernet network and among serial interfaces.
 	/// </summary>
