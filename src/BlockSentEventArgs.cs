@@ -3,6 +3,22 @@ using System;
 namespace SerialServerManager
 {
 	/// <summary>
+	/// Progress of a configuration transfer.
+	/// </summary>
+	public class ConfigurationEventArgs : EventArgs
+	{
+		/// <summary>Progress percentage</summary>
+		public int ProgressPercentage;
+
+		public ConfigurationEventArgs(int progressPercentage)
+		{
+			this.ProgressPercentage = progressPercentage;
+		}
+	}
+
+	public delegate void BlockSentEvent(object sender, BlockSentEventArgs e);
+
+	/// <summary>
 	/// Provides information for the ProgressChanged event. 
 	/// </summary>
 	public class BlockSentEventArgs : ConfigurationEventArgs

@@ -61,11 +61,11 @@ namespace SerialServerManager.Messages
             // NewPassword must then be non-null.
             if (data.IsPasswordChanged)
             {
-                fp.SetValue(ConfigurationRequest.password, Common.BytesToStrHex(ASCIIEncoding.ASCII.GetBytes(data.NewPassword)));
+                fp.SetValue(ConfigurationRequest.password, SerialServerManager.Common.BytesToStrHex(ASCIIEncoding.ASCII.GetBytes(data.NewPassword)));
             }
             else
             {
-                fp.SetValue(ConfigurationRequest.password, Common.BytesToStrHex(ASCIIEncoding.ASCII.GetBytes(data.Password)));
+                fp.SetValue(ConfigurationRequest.password, SerialServerManager.Common.BytesToStrHex(ASCIIEncoding.ASCII.GetBytes(data.Password)));
             }
 			
 			// An empty value closes the section before the stream is rewound.
@@ -84,7 +84,7 @@ namespace SerialServerManager.Messages
 			generalSettings.Server_name = parser.GetStringValue(sectionName, ConfigurationRequest.server_name);
 			// Reverses the hex encoding of ToStream: hex text to bytes, then ASCII to the password
 			// string.
-			generalSettings.Password = ASCIIEncoding.ASCII.GetString(Common.StrHexToBytes(parser.GetStringValue(sectionName, ConfigurationRequest.password)));
+			generalSettings.Password = ASCIIEncoding.ASCII.GetString(SerialServerManager.Common.StrHexToBytes(parser.GetStringValue(sectionName, ConfigurationRequest.password)));
 		}
 	}
 }

@@ -666,7 +666,7 @@ namespace SerialServerManager.Messages
             parser.SetValue(string.Format(ConfigurationRequest.socketSectionNameTemplate, portNumber));
 
             // ------------------------ Network Protocol Parameters ------------------
-            parser.SetValue(ConfigurationRequest.network_protocol, SerialServerManager.Common.GetEnumsDescription(networkData.Network_protocol));
+            parser.SetValue(ConfigurationRequest.network_protocol, Common.GetEnumsDescription(networkData.Network_protocol));
             // PAIRED is written exactly like TCP, with a TCP mode and its client or server keys. A
             // protocol value that is neither TCP, PAIRED nor UDP gets only the protocol key.
             if (networkData.Network_protocol == Protocol.TCP || networkData.Network_protocol == Protocol.PAIRED)
@@ -675,7 +675,7 @@ namespace SerialServerManager.Messages
                 // FromStream maps the text back with GetEnumByDescription, so changing a
                 // description attribute changes the file format and breaks reading settings
                 // written earlier.
-                parser.SetValue(ConfigurationRequest.tcp_mode, SerialServerManager.Common.GetEnumsDescription(networkData.Tcp_mode));
+                parser.SetValue(ConfigurationRequest.tcp_mode, Common.GetEnumsDescription(networkData.Tcp_mode));
 
                 // Any TCP mode other than Client falls to the server branch here. FromStream reads
                 // the server keys only when the mode is exactly Server.
@@ -685,7 +685,7 @@ namespace SerialServerManager.Messages
                     // UInt16 ToString gives plain decimal, from 0 to 65535; FromStream reads it
                     // back with GetuShortValue.
                     parser.SetValue(ConfigurationRequest.connect_to_port, networkData.Connect_to_port.ToString());
-                    parser.SetValue(ConfigurationRequest.connect_on, SerialServerManager.Common.GetEnumsDescription(networkData.Connect_on));
+                    parser.SetValue(ConfigurationRequest.connect_on, Common.GetEnumsDescription(networkData.Connect_on));
                 }
                 else
                 {
@@ -695,7 +695,7 @@ namespace SerialServerManager.Messages
                     parser.SetValue(ConfigurationRequest.maximum_clients, networkData.Maximum_clients.ToString());
                     // The filter mode is always written for a server, even when it is None. Only
                     // the IPAddress and IPAddressRange modes add per-slot keys.
-                    parser.SetValue(ConfigurationRequest.connection_filter_mode, SerialServerManager.Common.GetEnumsDescription(networkData.Connection_filter_mode));
+                    parser.SetValue(ConfigurationRequest.connection_filter_mode, Common.GetEnumsDescription(networkData.Connection_filter_mode));
                     if (networkData.Connection_filter_mode == ConnectionFilterMode.IPAddress)
                     {
                         // The loop runs x = 1 to 4, matching the four filter slots. Each helper
@@ -720,7 +720,7 @@ namespace SerialServerManager.Messages
             {
                 // The UDP send mode is always written. Nobody, or any mode not listed below, adds
                 // no further send keys.
-                parser.SetValue(ConfigurationRequest.send_to_mode, SerialServerManager.Common.GetEnumsDescription(networkData.Send_to_mode));
+                parser.SetValue(ConfigurationRequest.send_to_mode, Common.GetEnumsDescription(networkData.Send_to_mode));
                 if (networkData.Send_to_mode == UDPSendReceiveMode.Broadcast)
                 {
                     // Broadcast uses only the single shared send port, not the per-slot address
@@ -747,7 +747,7 @@ namespace SerialServerManager.Messages
 
                 // The receive side is written after the send side, with the same choice of modes
                 // and the same per-slot layout. It is independent of the send mode.
-                parser.SetValue(ConfigurationRequest.receive_from_mode, SerialServerManager.Common.GetEnumsDescription(networkData.Receive_from_mode));
+                parser.SetValue(ConfigurationRequest.receive_from_mode, Common.GetEnumsDescription(networkData.Receive_from_mode));
                 if (networkData.Receive_from_mode == UDPSendReceiveMode.Broadcast)
                 {
                     // Broadcast receive uses only the single shared receive port.
@@ -1090,13 +1090,13 @@ namespace SerialServerManager.Messages
             INIParser parser = new INIParser(socketDataStream);
 
             // Get the settings that are always there
-            socketSettings.Network_protocol = (Protocol)SerialServerManager.Common.GetEnumByDescription(typeof(Protocol),
+            socketSettings.Network_protocol = (Protocol)Common.GetEnumByDescription(typeof(Protocol),
                                                                                                         parser.GetStringValue(section, ConfigurationRequest.network_protocol));
             // ---------------------------- Network Parameters ---------------------------
             if (socketSettings.Network_protocol == Protocol.TCP || socketSettings.Network_protocol == Protocol.PAIRED)
             {
                 // PAIRED reads the same TCP keys as TCP, mirroring how ToStream wrote them.
-                socketSettings.Tcp_mode = (TcpConnectionMode)SerialServerManager.Common.GetEnumByDescription(typeof(TcpConnectionMode), parser.GetStringValue(section, ConfigurationRequest.tcp_mode));
+                socketSettings.Tcp_mode = (TcpConnectionMode)Common.GetEnumByDescription(typeof(TcpConnectionMode), parser.GetStringValue(section, ConfigurationRequest.tcp_mode));
 
                 // Client reads the connect address, port and connect-on trigger only. The server
                 // and filter fields keep their prior values.
@@ -1104,7 +1104,7 @@ namespace SerialServerManager.Messages
                 {
                     socketSettings.Connect_to_address = parser.GetStringValue(section, ConfigurationRequest.connect_to_address);
                     socketSettings.Connect_to_port = parser.GetuShortValue(section, ConfigurationRequest.connect_to_port);
-                    socketSettings.Connect_on = (ConnectOn)SerialServerManager.Common.GetEnumByDescription(typeof(ConnectOn), parser.GetStringValue(section, ConfigurationRequest.connect_on));
+                    socketSettings.Connect_on = (ConnectOn)Common.GetEnumByDescription(typeof(ConnectOn), parser.GetStringValue(section, ConfigurationRequest.connect_on));
                 }
                 else if (socketSettings.Tcp_mode == TcpConnectionMode.Server)
                 {
@@ -1112,7 +1112,7 @@ namespace SerialServerManager.Messages
                     // Read as a Byte, matching the Byte property, so the stored value is expected
                     // to be 0 to 255.
                     socketSettings.Maximum_clients = parser.GetByteValue(section, ConfigurationRequest.maximum_clients);
-                    socketSettings.Connection_filter_mode = (ConnectionFilterMode)SerialServerManager.Common.GetEnumByDescription(typeof(ConnectionFilterMode), parser.GetStringValue(section, ConfigurationRequest.connection_filter_mode));
+                    socketSettings.Connection_filter_mode = (ConnectionFilterMode)Common.GetEnumByDescription(typeof(ConnectionFilterMode), parser.GetStringValue(section, ConfigurationRequest.connection_filter_mode));
 
                     // With filter mode None, no filter slot is read and all slot flags keep their
                     // prior values.
@@ -1236,7 +1236,7 @@ namespace SerialServerManager.Messages
             else if (socketSettings.Network_protocol == Protocol.UDP)
             {
                 // -------- Send_to_mode
-                socketSettings.Send_to_mode = (UDPSendReceiveMode)SerialServerManager.Common.GetEnumByDescription(typeof(UDPSendReceiveMode), parser.GetStringValue(section, ConfigurationRequest.send_to_mode));
+                socketSettings.Send_to_mode = (UDPSendReceiveMode)Common.GetEnumByDescription(typeof(UDPSendReceiveMode), parser.GetStringValue(section, ConfigurationRequest.send_to_mode));
                 // Modes other than Broadcast, Unicast and UnicastRange, such as Nobody, read no
                 // send keys. The send fields then keep their prior values.
                 switch (socketSettings.Send_to_mode)
@@ -1372,7 +1372,7 @@ namespace SerialServerManager.Messages
                 }
 
                 // -------- Receive_from_mode
-                socketSettings.Receive_from_mode = (UDPSendReceiveMode)SerialServerManager.Common.GetEnumByDescription(typeof(UDPSendReceiveMode), parser.GetStringValue(section, ConfigurationRequest.receive_from_mode));
+                socketSettings.Receive_from_mode = (UDPSendReceiveMode)Common.GetEnumByDescription(typeof(UDPSendReceiveMode), parser.GetStringValue(section, ConfigurationRequest.receive_from_mode));
                 // Same dispatch as the send side; unlisted modes leave the receive fields
                 // unchanged.
                 switch (socketSettings.Receive_from_mode)
