@@ -39,4 +39,12 @@ namespace SerialServerManager
         /// </summary>
         public bool Succeed = false;
     }
+
+
+    public delegate void FilesFoundEventHandler(object sender, FilesFoundEventArgs e);
+    public delegate void CopyingEventHandler(object sender, CopyingEventArgs e);
+    public delegate void CopiedEventHandler(object sender, CopiedEventArgs e);
+    public delegate void ConnectingEventHandler(object sender, ConnectingEventArgs e);
+    public delegate void ConnectedEventHandler(object sender, ConnectedEventArgs e);
+    public delegate void DisconnectingEventHandler(object sender, DisconnectingEventArgs e);
 }
