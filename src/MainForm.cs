@@ -25,6 +25,7 @@ namespace SerialServerManager
             "Check that no firewall blocks the search." });
 
         private SearchEngene _searchEngene = new SearchEngene();
+        private string _searchingAddress;
 
         public MainForm()
         {
@@ -65,6 +66,7 @@ namespace SerialServerManager
 
             progressRichTextBox.Clear();
             searchProgressBar.Value = 0;
+            _searchingAddress = null;
             SearchControlsEnable(false);
             _searchEngene.SearchAcync(searchParams);
         }
@@ -84,10 +86,15 @@ namespace SerialServerManager
             UI.Common.WriteLineToRichTextBox(progressRichTextBox, Color.Black, MSG_SEARCH_STARTED);
         }
 
+        /// <summary>
+        /// Raised again while an address is listened to; its line is written once.
+        /// </summary>
         private void SearchEngene_BeforeSearchOne(object sender, BeforeSearchOneEventArgs e)
         {
             SetProgress(e.ProgressPercentage);
-            UI.Common.WriteLineToRichTextBox(progressRichTextBox, Color.Black, MSG_SEARCHING, e.SearchingAddress);
+            if (e.SearchingAddress != _searchingAddress)
+                UI.Common.WriteLineToRichTextBox(progressRichTextBox, Color.Black, MSG_SEARCHING, e.SearchingAddress);
+            _searchingAddress = e.SearchingAddress;
         }
 
         private void SearchEngene_DeviceFound(object sender, FoundEventArgs e)

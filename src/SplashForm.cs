@@ -18,6 +18,8 @@ namespace SerialServerManager
         /// </summary>
         public void ShowSplash(Form owner, string message, int milliseconds)
         {
+            Text = owner.Text;
+            Icon = owner.Icon;
             messageLabel.Text = message;
             closeTimer.Interval = Math.Max(1, milliseconds);
             closeTimer.Start();

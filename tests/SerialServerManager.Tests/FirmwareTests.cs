@@ -62,7 +62,7 @@ namespace SerialServerManager.Tests
             Assert.False(File.Exists(Path.Combine(product, "bare.sfb")));
         }
 
-        static List<bool> DownLoad(List<string> found)
+        static List<bool> DownLoad(List<string> found, List<bool> copied)
         {
             List<bool> connected = new List<bool>();
             FirmwareInternet internet = new FirmwareInternet();
@@ -71,7 +71,7 @@ namespace SerialServerManager.Tests
             internet.Disconnecting += (s, e) => { };
             internet.FilesFound += (s, e) => found.AddRange(e.FileNames);
             internet.Copying += (s, e) => { };
-            internet.Copied += (s, e) => Assert.True(e.Succeed);
+            internet.Copied += (s, e) => copied.Add(e.Succeed);
             RunWorkerCompletedEventArgs completed = Lab.Run(done => internet.Completed += (s, e) => done(e),
                 () => internet.DownLoad(PrivateLabel.GetPrivateLabel()));
             Assert.Null(completed.Error);
@@ -85,10 +85,12 @@ namespace SerialServerManager.Tests
             string server = Path.Combine(Lab.Folder, "ftp", "firmware");
             File.Copy(Path.Combine(server, "SDS_1_1_0.sfb"), Path.Combine(product, "SDS_1_1_0.sfb"));
             List<string> found = new List<string>();
+            List<bool> copied = new List<bool>();
 
-            Assert.Equal(new[] { true }, DownLoad(found));
+            Assert.Equal(new[] { true }, DownLoad(found, copied));
 
             Assert.Equal(new[] { "SDS_1_2_0.sfb" }, found);
+            Assert.Equal(new[] { true }, copied);
             foreach (string file in new[] { "SDS_1_2_0.sfb", "SDS_1_2_0.sfi" })
                 Assert.Equal(File.ReadAllBytes(Path.Combine(server, file)), File.ReadAllBytes(Path.Combine(product, file)));
         }
@@ -102,7 +104,7 @@ namespace SerialServerManager.Tests
             try
             {
                 List<string> found = new List<string>();
-                Assert.Equal(new[] { false }, DownLoad(found));
+                Assert.Equal(new[] { false }, DownLoad(found, new List<bool>()));
                 Assert.Empty(found);
             }
             finally

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Threading;
@@ -15,6 +17,33 @@ namespace SerialServerManager.Tests
     /// </summary>
     static class Lab
     {
+        /// <summary>
+        /// The engines' events reach the screens in the order they were raised, through the
+        /// message loop; this context keeps that order for the tests.
+        /// </summary>
+        class InOrderContext : SynchronizationContext
+        {
+            readonly BlockingCollection<KeyValuePair<SendOrPostCallback, object>> _posted = new BlockingCollection<KeyValuePair<SendOrPostCallback, object>>();
+
+            public InOrderContext()
+            {
+                Thread loop = new Thread(() =>
+                {
+                    foreach (KeyValuePair<SendOrPostCallback, object> callback in _posted.GetConsumingEnumerable())
+                        callback.Key(callback.Value);
+                });
+                loop.IsBackground = true;
+                loop.Start();
+            }
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                _posted.Add(new KeyValuePair<SendOrPostCallback, object>(d, state));
+            }
+        }
+
+        static readonly SynchronizationContext Context = new InOrderContext();
+
         public static string DeviceIp
         {
             get { return Environment.GetEnvironmentVariable("SSM_DEVICE_IP") ?? "10.200.0.2"; }
@@ -58,14 +87,24 @@ namespace SerialServerManager.Tests
         }
 
         /// <summary>
-        /// Subscribes to a worker's completion, starts it and waits for it.
+        /// Subscribes to a worker's completion, starts it and waits for it; its events arrive in
+        /// order, as on the screens.
         /// </summary>
         public static RunWorkerCompletedEventArgs Run(Action<Action<RunWorkerCompletedEventArgs>> subscribe, Action start)
         {
             RunWorkerCompletedEventArgs completed = null;
             ManualResetEvent done = new ManualResetEvent(false);
             subscribe(e => { completed = e; done.Set(); });
-            start();
+            SynchronizationContext previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(Context);
+            try
+            {
+                start();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
             Assert.True(done.WaitOne(60000), "the worker did not complete");
             return completed;
         }
