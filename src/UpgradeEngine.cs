@@ -396,6 +396,9 @@ namespace SerialServerManager
                     rcwresult.message = null; //make clean
 
                     recCounter++;
+                    // Each record is reported with its own args: the event reaches the screen
+                    // after the next record has started.
+                    rcwriting = new RecordWritingEventArgs { FileName = rcwriting.FileName, RecordsTotal = rcwriting.RecordsTotal };
                     rcwriting.RecordNumber = recCounter;
 
                     Stream buffer = BuildBuffer(firmware,

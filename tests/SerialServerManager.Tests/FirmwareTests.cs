@@ -113,12 +113,13 @@ namespace SerialServerManager.Tests
             }
         }
 
-        static RunWorkerCompletedEventArgs Upgrade(string file, List<RecordWrittenEventArgs> written)
+        static RunWorkerCompletedEventArgs Upgrade(string file, List<RecordWrittenEventArgs> written, List<int> writing = null)
         {
             string id = Lab.FindDevice();
             DeviceManager manager = DeviceManager.GetDeviceManager();
             UpgradeEngine engine = new UpgradeEngine();
             engine.RecordWritten += (s, e) => written.Add(new RecordWrittenEventArgs { Succeed = e.Succeed });
+            engine.RecordWriting += (s, e) => (writing ?? new List<int>()).Add(e.RecordNumber);
             try
             {
                 IFramedCommunicationManager device = manager.GetDeviceConnectionPoint(id);
@@ -139,10 +140,12 @@ namespace SerialServerManager.Tests
             string received = Path.Combine(Lab.Folder, "received_firmware.bin");
             File.Delete(received);
             List<RecordWrittenEventArgs> written = new List<RecordWrittenEventArgs>();
+            List<int> writing = new List<int>();
 
-            RunWorkerCompletedEventArgs completed = Upgrade(Path.Combine(folder, "upgrade.sfb"), written);
+            RunWorkerCompletedEventArgs completed = Upgrade(Path.Combine(folder, "upgrade.sfb"), written, writing);
 
             Assert.Null(completed.Error);
+            Assert.Equal(new[] { 1, 2, 3 }, writing);
             Assert.Equal(3, written.Count);
             Assert.All(written, e => Assert.True(e.Succeed));
             Assert.Equal(image, File.ReadAllBytes(received));
