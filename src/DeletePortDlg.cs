@@ -17,14 +17,7 @@ namespace SerialServerManager
         {
             InitializeComponent();
 
-            PrivateLabel pl = PrivateLabel.GetPrivateLabel();
-            string fullName;
-            if (string.IsNullOrEmpty(pl.Comment))
-                fullName = string.Format("{0} {1}", pl.SoftwareName, UI.Common.GetShortProductVersion());
-            else
-                fullName = string.Format("{0} {1} [{2}]", pl.SoftwareName, UI.Common.GetShortProductVersion(),
-                    pl.Comment);
-            UI.Common.SetFormTitlePicture(this, fullName, pl.IconPath);
+            UI.Common.SetFormTitlePicture(this);
 
             FillPorts();
         }

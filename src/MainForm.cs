@@ -31,16 +31,11 @@ namespace SerialServerManager
         {
             InitializeComponent();
 
-            PrivateLabel privateLabel = PrivateLabel.GetPrivateLabel();
-            string title;
-            if (string.IsNullOrEmpty(privateLabel.Comment))
-                title = string.Format("{0} {1}", privateLabel.SoftwareName, UI.Common.GetShortProductVersion());
-            else
-                title = string.Format("{0} {1} [{2}]", privateLabel.SoftwareName, UI.Common.GetShortProductVersion(), privateLabel.Comment);
-            UI.Common.SetFormTitlePicture(this, title, privateLabel.IconPath);
+            UI.Common.SetFormTitlePicture(this);
 
-            if (File.Exists(privateLabel.LogoPath))
-                logoPictureBox.Image = Image.FromFile(privateLabel.LogoPath);
+            string logoPath = PrivateLabel.GetPrivateLabel().LogoPath;
+            if (File.Exists(logoPath))
+                logoPictureBox.Image = Image.FromFile(logoPath);
 
             _searchEngene.StartSearch += new StartSearchEventHandler(SearchEngene_StartSearch);
             _searchEngene.BeforeSearchOne += new BeforeSearchOneEventHandler(SearchEngene_BeforeSearchOne);

@@ -27,6 +27,21 @@ namespace SerialServerManager.UI
         }
 
         /// <summary>
+        /// Titles the form with the private label's program name, version and comment, and gives
+        /// it the private label's icon.
+        /// </summary>
+        public static void SetFormTitlePicture(Form form)
+        {
+            PrivateLabel privateLabel = PrivateLabel.GetPrivateLabel();
+            string title;
+            if (string.IsNullOrEmpty(privateLabel.Comment))
+                title = string.Format("{0} {1}", privateLabel.SoftwareName, GetShortProductVersion());
+            else
+                title = string.Format("{0} {1} [{2}]", privateLabel.SoftwareName, GetShortProductVersion(), privateLabel.Comment);
+            SetFormTitlePicture(form, title, privateLabel.IconPath);
+        }
+
+        /// <summary>
         /// Sets the form's title, and its icon when the icon file exists.
         /// </summary>
         public static void SetFormTitlePicture(Form form, string title, string iconPath)
