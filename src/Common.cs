@@ -114,8 +114,6 @@ namespace SerialServerManager
 
         public static bool ArraysEqual(byte[] a, int aOffset, byte[] b, int bOffset, int count)
         {
-            if (a.Length < aOffset + count || b.Length < bOffset + count)
-                return false;
             for (int i = 0; i < count; i++)
             {
                 if (a[aOffset + i] != b[bOffset + i])

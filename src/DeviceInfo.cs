@@ -65,11 +65,9 @@ namespace SerialServerManager
         /// Reads section [Port{portNumber}]; a missing or malformed key raises
         /// DeviceInfoException RETURN_CODE_INCORRECT_PORT_SECTION.
         /// </summary>
-        internal static void FromParser(DevicePortInfo portInfo, int portNumber, INIParser parser)
+        internal static DevicePortInfo FromParser(int portNumber, INIParser parser)
         {
-            if (portInfo == null)
-                throw new DeviceInfoException(DeviceInfoException.RETURN_CODE_DEVICE_PORT_INFO_IS_NULL);
-
+            DevicePortInfo portInfo = new DevicePortInfo();
             string section = "Port" + portNumber;
             try
             {
@@ -84,6 +82,7 @@ namespace SerialServerManager
                 throw new DeviceInfoException(DeviceInfoException.RETURN_CODE_INCORRECT_PORT_SECTION,
                     string.Format(DeviceInfoException.ERROR_MESSAGES_ARRAY[DeviceInfoException.RETURN_CODE_INCORRECT_PORT_SECTION], portNumber, ex.Message), ex);
             }
+            return portInfo;
         }
     }
 
@@ -201,11 +200,7 @@ namespace SerialServerManager
 
             deviceInfo._devicePortInfos.Clear();
             for (int i = 1; i <= portsNumber; i++)
-            {
-                DevicePortInfo portInfo = new DevicePortInfo();
-                DevicePortInfo.FromParser(portInfo, i, parser);
-                deviceInfo._devicePortInfos.Add(portInfo);
-            }
+                deviceInfo._devicePortInfos.Add(DevicePortInfo.FromParser(i, parser));
         }
 
         /// <summary>

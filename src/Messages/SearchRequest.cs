@@ -9,8 +9,8 @@ namespace SerialServerManager.Messages
     /// </summary>
     public class SearchRequest
     {
-        public string CompanyName = PrivateLabel.TOKEN_ANY_COMPANY_NAME;
-        public string ProductName = PrivateLabel.TOKEN_ANY_PRODUCT_FAMILY;
+        public string CompanyName;
+        public string ProductName;
 
         public static void ToStream(Stream serializationStream, SearchRequest request)
         {
