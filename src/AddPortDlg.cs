@@ -85,7 +85,7 @@ namespace SerialServerManager
         private void FillLocalComp()
         {
             cbLocalComp.Items.Clear();
-            List<string> localComPorts = ComputerInfo.GetComPorts();
+            List<string> localComPorts = ComputerInfo.GetComPorts() ?? new List<string>();
             // Names the machine already reports are skipped, and the lowest free name is
             // preselected.
             for (int i = 1; i < this.MAX_SERAIL_PORT; i ++)

@@ -562,7 +562,7 @@ namespace SerialServerManager
 
 		private void SerialSearch(SearchParams searchParams, BackgroundWorker worker, DoWorkEventArgs e)
 		{
-			List<String> serialPorts = ComputerInfo.GetPresentedComPorts();
+			List<String> serialPorts = ComputerInfo.GetPresentedComPorts() ?? new List<String>();
 
 			// One share per port plus one spare. The first port starts at one share, not 0.
 			int progressPercent = 100 / (serialPorts.Count + 1);

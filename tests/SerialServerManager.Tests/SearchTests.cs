@@ -47,6 +47,12 @@ namespace SerialServerManager.Tests
         }
 
         [Fact]
+        public void AllSerialPortsFindNoneWhereTheMachineListsNone()
+        {
+            Assert.Empty(Lab.Search(SearchOption.AllSerial, null).DevicesInfo);
+        }
+
+        [Fact]
         public void TheRefreshSearchesAKnownDeviceThroughItsConnectionPoint()
         {
             string id = Lab.FindDevice();
