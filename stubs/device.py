@@ -2,7 +2,8 @@
 """Stand-in for a serial device server, for the lab network (see lab.sh).
 
 It speaks the framed protocol of MessageProtocolHelper over UDP and TCP on the search,
-configuration and firmware ports, and answers:
+configuration and firmware ports, and on a serial line: a pseudo-terminal whose other end it links
+at OUT/ttyDevice and keeps open in raw mode. It answers:
   search (0xAC)        with its INI reply, when company and family match or are "*";
   get configuration    (0xAA) block by block, with the number of blocks in every reply;
   set configuration    (0xAB) by storing each block, so the next get returns it;
@@ -11,7 +12,7 @@ configuration and firmware ports, and answers:
 Identity, ports and first configuration come from device.ini beside it.
 Usage: device.py [--ini FILE] [--out DIR]
 """
-import argparse, os, re, socket, struct, threading, zlib
+import argparse, os, re, socket, struct, threading, tty, zlib
 
 SEARCH_PORT, CONFIG_PORT, FIRMWARE_PORT = 5010, 9999, 5020
 START, END, ACK, NACK = 0xFF, 0x55, 0xBA, 0xBB
@@ -132,26 +133,51 @@ def serve_udp(device, port):
             sock.sendto(reply, peer)
 
 
-def read_exactly(conn, count):
+def read_exactly(recv, count):
     data = b''
     while len(data) < count:
-        chunk = conn.recv(count - len(data))
+        chunk = recv(count - len(data))
         if not chunk:
             return None
         data += chunk
     return data
 
 
+def serve_stream(device, recv, send):
+    """Answers the frames that recv(count) reads with send(reply): a TCP connection or the line."""
+    while True:
+        head = read_exactly(recv, 3)
+        rest = head and read_exactly(recv, struct.unpack('>H', head[1:3])[0] + 5)
+        if not rest:
+            return
+        reply = handle(device, head + rest)
+        if reply:
+            send(reply)
+
+
 def serve_tcp_client(device, conn):
     with conn:
-        while True:
-            head = read_exactly(conn, 3)
-            rest = head and read_exactly(conn, struct.unpack('>H', head[1:3])[0] + 5)
-            if not rest:
-                return
-            reply = handle(device, head + rest)
-            if reply:
-                conn.sendall(reply)
+        serve_stream(device, conn.recv, conn.sendall)
+
+
+def write_all(fd, data):
+    while data:
+        data = data[os.write(fd, data):]
+
+
+def open_line(link):
+    """The serial line: a pseudo-terminal whose slave, kept open here in raw mode so that bytes
+    pass unchanged and the line stays up, the program opens through link. Returns the master."""
+    master, slave = os.openpty()
+    tty.setraw(slave)
+    if os.path.lexists(link):
+        os.remove(link)
+    os.symlink(os.ttyname(slave), link)
+    return master
+
+
+def serve_serial(device, master):
+    serve_stream(device, lambda count: os.read(master, count), lambda reply: write_all(master, reply))
 
 
 def serve_tcp(device, port):
@@ -173,6 +199,8 @@ def main():
     device = Device(args.ini, args.out)
     threads = [threading.Thread(target=serve, args=(device, port), daemon=True)
                for port in (SEARCH_PORT, CONFIG_PORT, FIRMWARE_PORT) for serve in (serve_udp, serve_tcp)]
+    master = open_line(os.path.join(args.out, 'ttyDevice'))
+    threads.append(threading.Thread(target=serve_serial, args=(device, master), daemon=True))
     for t in threads:
         t.start()
     print('device stand-in %s listening' % device.info['IPAddr'], flush=True)

@@ -1,7 +1,9 @@
 #!/usr/bin/env bash
 # The lab network and its stand-ins (run as root):
 #   two network namespaces joined by a veth pair, the PC (10.200.0.1/24, default route on the
-#   veth) and the device (10.200.0.2/24); the device stand-in (device.py) in the device namespace;
+#   veth) and the device (10.200.0.2/24); the device stand-in (device.py) in the device namespace,
+#   with its serial line at $LAB/ttyDevice (a pseudo-terminal; the program and the tests get the
+#   modem-signal stand-in libserialline.so preloaded, so that Mono's SerialPort opens it);
 #   the firmware FTP server (Debian's python3-pyftpdlib) on 127.0.0.1:2121 in the PC namespace,
 #   serving firmware/ with images made at start. Nothing is sent on the machine's interfaces.
 #
@@ -23,6 +25,7 @@ down() {
         [ -f "$pid" ] && kill "$(cat "$pid")" 2>/dev/null
         rm -f "$pid"
     done
+    rm -f "$LAB/ttyDevice"
     ip netns del $PC 2>/dev/null
     ip netns del $DEV 2>/dev/null
     return 0
@@ -64,7 +67,8 @@ up() {
 }
 
 in_pc() {
-    ip netns exec $PC env MONO_IOMAP=all SSM_LAB="$LAB" SSM_DEVICE_IP=$DEV_IP "$@"
+    ip netns exec $PC env MONO_IOMAP=all SSM_LAB="$LAB" SSM_DEVICE_IP=$DEV_IP \
+        LD_PRELOAD="$root/src/bin/Debug/net48/libserialline.so" "$@"
 }
 
 case "${1:-}" in

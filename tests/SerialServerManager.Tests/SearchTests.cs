@@ -47,6 +47,17 @@ namespace SerialServerManager.Tests
         }
 
         [Fact]
+        public void OneSerialPortFindsTheDeviceOnItsLine()
+        {
+            string line = Path.Combine(Lab.Folder, "ttyDevice");
+            DeviceInfo device = Assert.Single(Lab.Search(SearchOption.CertainSerial, line).DevicesInfo);
+
+            Assert.Equal(line, device.Id);
+            Assert.Equal("0050C2A1B2C3", device.MacAddress);
+            Assert.Equal("LAB-SERVER", device.DeviceName);
+        }
+
+        [Fact]
         public void AllSerialPortsFindNoneWhereTheMachineListsNone()
         {
             Assert.Empty(Lab.Search(SearchOption.AllSerial, null).DevicesInfo);
