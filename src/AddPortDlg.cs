@@ -182,9 +182,9 @@ namespace SerialServerManager
 
         private void btnAdd_Click(object sender, EventArgs e)
         {
-            // An empty info box means no port is selected, and an empty COM text means no free
-            // local name is left.
-            if (rtbInfo.Text == string.Empty || cbLocalComp.Text == string.Empty)
+            // No selected port value means no server or a server with no ports, and an empty COM
+            // text means no free local name is left.
+            if (cbPortNum.SelectedValue == null || cbLocalComp.Text == string.Empty)
             {
                 return;
             }

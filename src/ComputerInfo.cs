@@ -57,6 +57,9 @@ namespace SerialServerManager
 
 
         [DllImport("setupapi.dll", SetLastError = true)]
+        private static extern bool SetupDiDestroyDeviceInfoList(IntPtr DeviceInfoSet);
+
+        [DllImport("setupapi.dll", SetLastError = true)]
         private static extern int SetupDiEnumDeviceInfo(IntPtr DeviceInfoSet, int Index, ref SP_DEVINFO_DATA DeviceInfoData);
 
         [DllImport("setupapi.dll", SetLastError = true)]
@@ -382,6 +385,8 @@ namespace SerialServerManager
                 }
                 iDevice++;
             }
+            // The device information set is released once every device has been read.
+            SetupDiDestroyDeviceInfoList(hComPortDevInfo);
             return _ports;
         }
 
@@ -411,6 +416,7 @@ namespace SerialServerManager
             RegistryKey rk = Registry.LocalMachine;
             rk = rk.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\COM Name Arbiter");
             byte[] byteBufferOut = (byte[])rk.GetValue("ComDB");
+            rk.Close();
 
             if (byteBufferOut != null)
             {

@@ -51,7 +51,10 @@ namespace SerialServerManager
         public void SetConfigurationAsync(IFramedCommunicationManager comunicationManager, ConfigurationRequest deviceConfiguration)
         {
             // The DoWork handler is added on each call and removed in TaskCompleted. This lets the
-            // worker run either operation the next time.
+            // worker run either operation the next time. A call while the worker is busy attaches
+            // nothing, so no stale handler is left to run with the next call's argument.
+            if (_backgroundWorker.IsBusy)
+                throw new InvalidOperationException("A configuration operation is already running.");
             _backgroundWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(background_SetConfiguration);
             _backgroundWorker.RunWorkerAsync(new SetConfigurationParams(comunicationManager, deviceConfiguration));
         }
@@ -75,6 +78,8 @@ namespace SerialServerManager
                     // reaches FileStream.
                     ConfigurationRequest deviceConfiguration = new ConfigurationRequest(conregioergurationRegiongFile);
 
+                    if (_backgroundWorker.IsBusy)
+                        throw new InvalidOperationException("A configuration operation is already running.");
                     _backgroundWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(background_SetConfiguration);
                     _backgroundWorker.RunWorkerAsync(new SetConfigurationParams(comunicationManager, deviceConfiguration));
                 }
@@ -95,6 +100,8 @@ namespace SerialServerManager
         /// <param name="comunicationManager">The comunication manager.</param>
         public void GetConfigurationAsync(IFramedCommunicationManager comunicationManager)
         {
+            if (_backgroundWorker.IsBusy)
+                throw new InvalidOperationException("A configuration operation is already running.");
             _backgroundWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(background_GetConfiguration);
             _backgroundWorker.RunWorkerAsync(new GetConfigurationParams(comunicationManager));
         }

@@ -91,6 +91,8 @@ namespace SerialServerManager
         private Color _nonresponsiveSelectedForeground = Color.FromArgb(0, 0, 0);
 
         private Timer _RefreshWebPageTimer;
+        private Font _rowFont = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(204)));
+        private Font _selectedRowFont = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(204)));
    
 
 
@@ -187,6 +189,11 @@ namespace SerialServerManager
                     {
                         RefreshDevice();
                     }
+                    else
+                    {
+                        // The timer resumes the refresh once the stop flag is cleared.
+                        _refreshDevicesTmr.Start();
+                    }
                 }
                 else
                 {
@@ -258,6 +265,11 @@ namespace SerialServerManager
                 if (!_stopRefreshDevices)
                 {
                     RefreshDevice();
+                }
+                else
+                {
+                    // The timer resumes the refresh once the stop flag is cleared.
+                    _refreshDevicesTmr.Start();
                 }
             }
             else
@@ -2273,10 +2285,10 @@ namespace SerialServerManager
         {
             foreach (DataGridViewRow dgvRow in ServersDataGridView.Rows)
             {
-                dgvRow.DefaultCellStyle.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(204)));
+                dgvRow.DefaultCellStyle.Font = _rowFont;
             }
 
-            Font selectedFont = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(204)));
+            Font selectedFont = _selectedRowFont;
             if (ServersDataGridView.SelectedRows.Count > 0)
             {
                 //selected device

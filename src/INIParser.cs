@@ -109,9 +109,8 @@ namespace SerialServerManager
                             if (!paramValue[j].StartsWith(_commentIndicator))
                             {
                                 string[] separator3 = { _parameterSeparator };
-                                // Only the first "=" separates the name; a value holding "=" is
-                                // cut at its next "=".
-                                string[] paramValue2 = paramValue[j].Split(separator3, StringSplitOptions.None);
+                                // Only the first "=" separates the name; a value may hold "=".
+                                string[] paramValue2 = paramValue[j].Split(separator3, 2, StringSplitOptions.None);
                                 // A line with no "=" throws on index 1 and a repeated name throws
                                 // on Add; both are ignored, so the first occurrence of a name
                                 // wins.
@@ -164,10 +163,8 @@ namespace SerialServerManager
                 {
                     string portStr = item.ToUpper().Replace(_portSection.ToUpper(), "");
                     portStr = portStr.Trim();
-                    // Only the first character is kept, so "Port12" yields 1; only port numbers 0
-                    // to 9 can be told apart.
-                    if (portStr.Length > 1)
-                        portStr = portStr.Remove(1);
+                    // Only the leading digits are kept, so "Port12_Serial" yields 12.
+                    portStr = new string(portStr.TakeWhile(char.IsDigit).ToArray());
                     int num;
                     if (Int32.TryParse(portStr, out num) == true)
                         if (resultList.Contains(num) == false)

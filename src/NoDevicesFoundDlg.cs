@@ -6,8 +6,8 @@ namespace SerialServerManager
     public partial class NoDevicesFoundDlg : Form
     {
         /// <summary>
-        /// Each message goes on its own line. The OK button is placed 50 px further down per
-        /// message, so three messages put it at y 150 and an empty list puts it at y 0.
+        /// Each message goes on its own line. The OK button sits 10 px above the bottom edge,
+        /// below the message box, whatever the number of messages.
         /// </summary>
         public NoDevicesFoundDlg(string title, System.Collections.Generic.List<string> msg)
         {
@@ -28,7 +28,7 @@ namespace SerialServerManager
                 this.MessageRichTextBox.Text += message + "\n";
             }
 
-            OkButton.Location = new System.Drawing.Point(115, 50 * msg.Count);
+            OkButton.Location = new System.Drawing.Point(115, ClientSize.Height - OkButton.Height - 10);
         }
 
         public NoDevicesFoundDlg(string title, string msg)

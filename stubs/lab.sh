@@ -8,7 +8,8 @@
 #   serving firmware/ with images made at start. Nothing is sent on the machine's interfaces.
 #
 #   lab.sh up | down        bring the lab up or take it down
-#   lab.sh test             build, bring the lab up, run every test in the PC namespace, take it down
+#   lab.sh test             build, bring the lab up, run every test in the PC namespace (under
+#                           Xvfb, for the dialogs' tests), take it down
 #   lab.sh run              build, bring the lab up, start the program under Xvfb in the PC namespace
 set -u
 here=$(cd "$(dirname "$0")" && pwd)
@@ -79,7 +80,8 @@ case "${1:-}" in
         runner="$(dotnet nuget locals global-packages -l | sed "s/^[^:]*: *//")/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
         up || { down; exit 1; }
         mkdir -p "$LAB/home"
-        in_pc env HOME="$LAB/home" mono "$runner" \
+        in_pc env HOME="$LAB/home" LD_LIBRARY_PATH="$root/src/bin/Debug/net48" \
+            xvfb-run -a -s "-screen 0 1280x900x24" mono "$runner" \
             "$root/tests/SerialServerManager.Tests/bin/Debug/net48/SerialServerManager.Tests.dll" -noshadow
         rc=$?
         down

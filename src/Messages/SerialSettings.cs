@@ -30,7 +30,7 @@ namespace SerialServerManager.Messages
 			Flow_control = FlowControl.N;
 			// These defaults are applied by the constructor and are overwritten field by field in
 			// FromStream.
-			Data_bits = DataBits.db5;
+			Data_bits = DataBits.db8;
 			Baud_rate = BaudRate.br9600;
 		}
 

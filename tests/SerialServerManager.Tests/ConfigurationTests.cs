@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using SerialServerManager.Messages;
 using Xunit;
@@ -128,6 +129,39 @@ namespace SerialServerManager.Tests
             Assert.Equal("10.0.1.9", opened.PortsSettings[1].SocketSettings.Receive_from_address_high_1);
             Assert.Equal(EPANetworkWatchdogMode.ECFG_PANW_KEEPALIVE, opened.PortsSettings[2].AdvancedSettings.Network_watchdog_mode);
             Assert.Equal(OptionEnableState.False, opened.PortsSettings[1].AdvancedSettings.Delimiter_removal);
+        }
+
+        [Fact]
+        public void AFileKeepsPortsNumberedPastNine()
+        {
+            ConfigurationRequest configuration = new ConfigurationRequest();
+            for (int i = 0; i < 12; i++)
+                configuration.PortsSettings.Add(new PortSettings());
+            configuration.PortsSettings[11].SerialSettings.Baud_rate = BaudRate.br57600;
+
+            ConfigurationRequest opened = SaveAndOpen(configuration);
+
+            Assert.Equal(12, opened.PortsSettings.Count);
+            Assert.Equal(BaudRate.br57600, opened.PortsSettings[11].SerialSettings.Baud_rate);
+        }
+
+        [Fact]
+        public void AnAsyncCallRefusedWhileOneRunsLeavesTheNextOneWorking()
+        {
+            ConfigurationRequest configuration = Get();
+            ConfigurationEngene engene = new ConfigurationEngene();
+            RunWorkerCompletedEventArgs got = WithDevice(connectionPoint =>
+            {
+                Assert.Null(Lab.Run(done => engene.Completed += (s, e) => done(e), () =>
+                {
+                    engene.SetConfigurationAsync(connectionPoint, configuration);
+                    Assert.Throws<InvalidOperationException>(() => engene.SetConfigurationAsync(connectionPoint, configuration));
+                }).Error);
+                return Lab.Run(done => engene.Completed += (s, e) => done(e), () => engene.GetConfigurationAsync(connectionPoint));
+            });
+
+            Assert.Null(got.Error);
+            Assert.Equal("LAB-SERVER", ((ConfigurationRequest)got.Result).GeneralSettings.Server_name);
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using SerialServerManager.Messages;
 using Xunit;
 
@@ -44,6 +45,18 @@ namespace SerialServerManager.Tests
             string silent = Lab.DeviceIp.Substring(0, Lab.DeviceIp.LastIndexOf('.')) + ".99";
 
             Assert.Empty(Lab.Search(SearchOption.CertainIp, silent).DevicesInfo);
+        }
+
+        [Fact]
+        public void TheNoDevicesDialogShowsOkBelowItsMessages()
+        {
+            using (NoDevicesFoundDlg dialog = new NoDevicesFoundDlg("No serial servers were found.", new List<string> { "Check the cable." }))
+            {
+                Control ok = dialog.Controls.Find("OkButton", true)[0];
+
+                Assert.True(dialog.ClientRectangle.Contains(ok.Bounds));
+                Assert.True(ok.Top >= dialog.Controls.Find("MessageRichTextBox", true)[0].Bottom);
+            }
         }
 
         [Fact]
