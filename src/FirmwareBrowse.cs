@@ -199,6 +199,8 @@ namespace SerialServerManager
         private void GetListFiles(FileInfo[] fiSource, FileInfo[] fiDest)
         {
             int j;
+            // Each run lists only what it finds itself.
+            arrFileList.Clear();
 
             foreach (FileInfo fi in fiSource)
             {
@@ -272,6 +274,9 @@ namespace SerialServerManager
             _backgroundWorker.ProgressChanged 
                 += new System.ComponentModel.ProgressChangedEventHandler(this.OnProgressChanged);
             _backgroundWorker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(RunWorkerCompletedEventHandler);
+            // Subscriptions go to this class's Completed; the inherited Execute raises the base
+            // one, which hands on to them.
+            base.Completed += (sender, e) => { if (Completed != null) Completed(sender, e); };
         }
 
         public void DownLoad(PrivateLabel downloadParams)
@@ -482,6 +487,8 @@ namespace SerialServerManager
             Hashtable htableFiles = GetAllTxtFiles(lstFiles);
 
             int i;
+            // Each run lists only what it finds itself, so isUpdate tells of this run alone.
+            arrFileList.Clear();
 
             foreach (string strFile in lstFiles)
             {

@@ -216,7 +216,8 @@ namespace SerialServerManager
                             {
                                 // Someone wants to detach the device, deny the request
                                 m.Result = new IntPtr(BROADCAST_QUERY_DENY);
-                                break;
+                                // As for WM_POWER, default handling would replace the deny result.
+                                return;
                             }
 
                         case DBT_DEVICEREMOVECOMPLETE:
@@ -238,8 +239,8 @@ namespace SerialServerManager
                     }
                     break;
             }
-            // All other messages still get default handling, including WM_DEVICECHANGE after its
-            // result is set.
+            // All other messages still get default handling, including WM_DEVICECHANGE unless a
+            // removal was refused.
             base.WndProc(ref m);
         }
 
@@ -490,7 +491,8 @@ namespace SerialServerManager
         private void UpgradeCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // This is raised once per upgrade run. The device connection is released whether or
-            // not the upgrade failed, and the reboot wait starts only on success.
+            // not the upgrade failed; the reboot wait starts only on success, and a failure
+            // re-enables the controls at once.
             if (e.Error == null)
             {
                 UI.Common.WriteLineToRichTextBox(ProgressRichTextBox,
@@ -528,6 +530,8 @@ namespace SerialServerManager
                 _RebootTimerRunning = true;
                 _RebootTimer.Start();
             }
+            else
+                FormControlsEnable(true);
         }
 
         /// <summary>
@@ -620,7 +624,13 @@ namespace SerialServerManager
                 catch (Exception ex)
                 {
                     DeviceManager.GetDeviceManager().ReleaseDeviceConnectionPoint(_deviceID);
+                    _upgradeEngine.Checked -= new CheckedEventHandler(CheckedEventHandler);
+                    _upgradeEngine.RecordWriting -= new RecordWritingEventHandler(RecordWriting);
+                    _upgradeEngine.RecordWritten -= new RecordWrittenEventHandler(RecordWritten);
+                    _upgradeEngine.UpgradeComplete -= new RunWorkerCompletedEventHandler(UpgradeCompleted);
                     UI.Common.WriteToRichTextBox(ProgressRichTextBox, Color.Red, ex.Message);
+                    // No upgrade was started, so the controls are re-enabled.
+                    FormControlsEnable(true);
                 }
             }
             else

@@ -219,8 +219,7 @@ namespace SerialServerManager
                 if (_recordWriting != null)
                 {
                     RecordWritingEventArgs p = (RecordWritingEventArgs)e.UserState;
-                    // The same args objects are reused across reports, so the percentage is
-                    // stamped onto them just before raising the event.
+                    // The percentage is stamped onto the args just before raising the event.
                     p.ProgressPercentage = e.ProgressPercentage;
                     _recordWriting(this, p);
                 }
@@ -391,8 +390,8 @@ namespace SerialServerManager
                 int recCounter = 0;
                 while (currentPos < firmware.Length)
                 {
-                    // The same result object is reused for every record, so earlier messages must
-                    // be cleared.
+                    // Each report gets its own result object (made below), so a report still on its
+                    // way to the screen keeps its values.
                     rcwresult.message = null; //make clean
 
                     recCounter++;
@@ -426,9 +425,10 @@ namespace SerialServerManager
                         catch (MessageProtocolHelperException ex)
                         {
                             // Error code 7 reports a failed attempt and retries the same buffer;
-                            // the buffer position is not reset here.
+                            // the buffer position is not reset here, as Send reads from the start.
                             if (ex.ErrorCode == 7)
                             {
+                                rcwresult = new RecordWrittenEventArgs { FileName = upgradeParams.FileName };
                                 rcwresult.message = ex.Message;
                                 rcwresult.Succeed = false;
                                 ReportProgress((int)Math.Round(progress), rcwresult);
@@ -453,12 +453,14 @@ namespace SerialServerManager
                     // it only through a RecordWritten event with Succeed false.
                     if (i < MAX_RETRIVE_TO_SENT_COUNT && CheckResponse(response))
                     {
+                        rcwresult = new RecordWrittenEventArgs { FileName = upgradeParams.FileName };
                         rcwresult.message = null;
                         rcwresult.Succeed = true;
                         ReportProgress((int)Math.Round(progress), rcwresult);
                     }
                     else
                     {
+                        rcwresult = new RecordWrittenEventArgs { FileName = upgradeParams.FileName };
                         rcwresult.message = null;
                         rcwresult.Succeed = false;
                         ReportProgress((int)Math.Round(progress), rcwresult);

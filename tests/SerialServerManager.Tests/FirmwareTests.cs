@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Security.Cryptography;
+using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 namespace SerialServerManager.Tests
@@ -34,8 +36,10 @@ namespace SerialServerManager.Tests
             return image;
         }
 
-        [Fact]
-        public void BrowseCopiesOnlyNewImagesWithADescription()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void BrowseCopiesOnlyNewImagesWithADescription(bool throughInternet)
         {
             string product = ProductFolder();
             string source = Lab.NewFolder();
@@ -46,7 +50,7 @@ namespace SerialServerManager.Tests
             List<string> found = null, copying = new List<string>();
             List<bool> copied = new List<bool>();
 
-            FirmwareBrowse browse = new FirmwareBrowse();
+            FirmwareBrowse browse = throughInternet ? new FirmwareInternet() : new FirmwareBrowse();
             browse.FilesFound += (s, e) => found = e.FileNames;
             browse.Copying += (s, e) => copying.Add(e.FileName);
             browse.Copied += (s, e) => copied.Add(e.Succeed);
@@ -60,9 +64,18 @@ namespace SerialServerManager.Tests
             Assert.Equal(File.ReadAllBytes(Path.Combine(source, "new.sfb")), File.ReadAllBytes(Path.Combine(product, "new.sfb")));
             Assert.True(File.Exists(Path.Combine(product, "new.sfi")));
             Assert.False(File.Exists(Path.Combine(product, "bare.sfb")));
+
+            // a second run of the same browse copies only what is new since
+            string more = Lab.NewFolder();
+            WriteImage(more, "newer");
+            copied.Clear();
+            Assert.Null(Lab.Run(done => browse.Completed += (s, e) => done(e),
+                () => browse.Execute(new BrowseFirmwareParams(more, product))).Error);
+            Assert.Equal(new[] { "newer.sfb" }, found);
+            Assert.Equal(new[] { true, true }, copied);
         }
 
-        static List<bool> DownLoad(List<string> found, List<bool> copied)
+        static List<bool> DownLoad(List<string> found, List<bool> copied, int runs = 1)
         {
             List<bool> connected = new List<bool>();
             FirmwareInternet internet = new FirmwareInternet();
@@ -72,9 +85,9 @@ namespace SerialServerManager.Tests
             internet.FilesFound += (s, e) => found.AddRange(e.FileNames);
             internet.Copying += (s, e) => { };
             internet.Copied += (s, e) => copied.Add(e.Succeed);
-            RunWorkerCompletedEventArgs completed = Lab.Run(done => internet.Completed += (s, e) => done(e),
-                () => internet.DownLoad(PrivateLabel.GetPrivateLabel()));
-            Assert.Null(completed.Error);
+            for (int run = 0; run < runs; run++)
+                Assert.Null(Lab.Run(done => internet.Completed += (s, e) => done(e),
+                    () => internet.DownLoad(PrivateLabel.GetPrivateLabel())).Error);
             return connected;
         }
 
@@ -87,7 +100,8 @@ namespace SerialServerManager.Tests
             List<string> found = new List<string>();
             List<bool> copied = new List<bool>();
 
-            Assert.Equal(new[] { true }, DownLoad(found, copied));
+            // the second run of the same download finds nothing new
+            Assert.Equal(new[] { true, true }, DownLoad(found, copied, 2));
 
             Assert.Equal(new[] { "SDS_1_2_0.sfb" }, found);
             Assert.Equal(new[] { true }, copied);
@@ -149,6 +163,39 @@ namespace SerialServerManager.Tests
             Assert.Equal(3, written.Count);
             Assert.All(written, e => Assert.True(e.Succeed));
             Assert.Equal(image, File.ReadAllBytes(received));
+        }
+
+        [Fact]
+        public void AFailedUpgradeLeavesTheDialogUsable()
+        {
+            string id = Lab.FindDevice();
+            WriteImage(ProductFolder(), "upgrade", wrongMd5: true);
+            SynchronizationContext previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            try
+            {
+                using (UpgradeDlg dialog = new UpgradeDlg(id))
+                {
+                    dialog.Show();
+                    ((ComboBox)dialog.Controls.Find("FirmwareFileComboBox", true)[0]).SelectedIndex = 0;
+                    Control close = dialog.Controls.Find("CloseButton", true)[0];
+                    ((Button)dialog.Controls.Find("UpgradeButton", true)[0]).PerformClick();
+                    Assert.False(close.Enabled);
+
+                    DateTime stop = DateTime.Now.AddSeconds(30);
+                    while (!close.Enabled && DateTime.Now < stop)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(20);
+                    }
+                    Assert.True(close.Enabled);
+                    Assert.False(DeviceManager.GetDeviceManager().IsDeviceBusy(id));
+                }
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
         }
 
         [Fact]
