@@ -232,6 +232,13 @@ namespace SerialServerManager
 						continue;
 					}
 
+					// A frame shorter than its header and trailer has no size or fields to read.
+					if (buff.Length < MESSAGE_PROTOCOL_BYTES_LENGTH)
+					{
+						RaiseError(3);
+						continue;
+					}
+
 					frameSize = (UInt16)Common.ConvertFromBytes(buff, MESSAGE_FRAME_SIZE_OFFSET, MESSAGE_FRAME_SIZE_LENGTH);
 					// This must agree with the size formula in Send. A frame of 25 bytes has to
 					// declare 25 - 5 - 3 = 17.

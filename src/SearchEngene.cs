@@ -613,7 +613,10 @@ namespace SerialServerManager
 						unicastIPAddressCollection = iPProperties.UnicastAddresses;
 						foreach (UnicastIPAddressInformation unicastIPAddress in unicastIPAddressCollection)
 						{
-							if ((unicastIPAddress != null) && (unicastIPAddress.IPv4Mask != null))
+							// Only IPv4 addresses have a directed broadcast; an IPv6 address reads its
+							// IPv4 mask as 0.0.0.0.
+							if ((unicastIPAddress != null) && (unicastIPAddress.IPv4Mask != null)
+								&& (unicastIPAddress.Address.AddressFamily == AddressFamily.InterNetwork))
 							{
 								addressBytes = unicastIPAddress.IPv4Mask.GetAddressBytes();
 								ipAddressBytes = unicastIPAddress.Address.GetAddressBytes();

@@ -151,6 +151,9 @@ namespace SerialServerManager
 			// IPAddress.Parse throws FormatException if _id is not a literal IP address. Host
 			// names are not resolved here.
 			_remoteEP = new IPEndPoint(IPAddress.Parse(_id), _workPort);
+			// A client left from an earlier or failed Connect is closed before it is replaced.
+			if (_tcpClient != null)
+				_tcpClient.Close();
 		    _tcpClient = new TcpClient();
 			_tcpClient.Connect(_remoteEP);
 		}
@@ -160,9 +163,9 @@ namespace SerialServerManager
 		/// </summary>
 		public void Disconnect()
 		{
-			// Close is skipped if the client is already disconnected, so calling Disconnect twice
-			// or before Connect does nothing.
-			if ((_tcpClient != null) && _tcpClient.Connected)
+			// Close also releases a client whose connection has dropped; calling Disconnect twice
+			// or before Connect does nothing more.
+			if (_tcpClient != null)
 			{
 				_tcpClient.Close();
 			}
@@ -188,6 +191,9 @@ namespace SerialServerManager
 		/// <param name="data">The data to send</param>
 		public void Send(Stream data)
 		{
+			// Rewinds the request so a stream the caller just wrote is sent in full, as the serial
+			// Send does.
+			data.Position = 0;
 			if (_tcpClient != null)
 			{
 				if (_tcpClient.Connected)
@@ -196,9 +202,7 @@ namespace SerialServerManager
 
 					if (stream != null)
 					{
-						// The whole stream is copied from its current position without rewinding,
-						// unlike the serial Send. A caller must set Position to 0 first or part of
-						// the data is lost.
+						// The whole stream is copied from its start.
 						byte[] cmdChars = new byte[data.Length];
 						int cnt = (int) data.Read(cmdChars, 0, (int) data.Length);
 
@@ -252,11 +256,9 @@ namespace SerialServerManager
 					// the total byte count we rcv
 					DateTime timeToStop = DateTime.Now.AddMilliseconds(timeout);
 
-					// The loop stops at the deadline, or when exactly responseSize bytes have
+					// The loop stops at the deadline, or once at least responseSize bytes have
 					// arrived. A size of 0 from the handler keeps it waiting until the deadline.
-					// Overshooting the size, for example 120 bytes received against 100 expected,
-					// also runs to the deadline because the test is != rather than <.
-					while (timeToStop.CompareTo(DateTime.Now) > 0 && (responseSize == 0 || totalByteCount != responseSize))
+					while (timeToStop.CompareTo(DateTime.Now) > 0 && (responseSize == 0 || totalByteCount < responseSize))
 					{
 						// ensure some data is on the stream
 						if (stream.DataAvailable)

@@ -126,6 +126,27 @@ namespace SerialServerManager.Tests
             Assert.True(device.DifferentNetwork);
         }
 
+        [Fact]
+        public void TheTcpLinkSendsAWrittenRequestFromItsStart()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            TcpCommunicationManager link = new TcpCommunicationManager("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            link.Connect(ServiceType.GetConfiguration);
+            MemoryStream request = new MemoryStream();
+            request.Write(new byte[] { 1, 2, 3 }, 0, 3);
+            link.Send(request);
+            link.Disconnect();
+
+            using (TcpClient device = listener.AcceptTcpClient())
+            {
+                byte[] received = new byte[4];
+                Assert.Equal(3, device.GetStream().Read(received, 0, received.Length));
+                Assert.Equal(new byte[] { 1, 2, 3, 0 }, received);
+            }
+            listener.Stop();
+        }
+
         /// <summary>
         /// A reply frame to a get-configuration request, as a device sends it.
         /// </summary>
