@@ -68,6 +68,8 @@ namespace SerialServerManager
         /// <exception cref="Exception">File name is not specified</exception>
         public void SetConfigurationAsync(IFramedCommunicationManager comunicationManager, string fileName)
         {
+            if (_backgroundWorker.IsBusy)
+                throw new InvalidOperationException("A configuration operation is already running.");
             if (fileName != string.Empty)
             {
                 FileStream conregioergurationRegiongFile = new FileStream(fileName, FileMode.Open, FileAccess.Read);
@@ -78,8 +80,6 @@ namespace SerialServerManager
                     // reaches FileStream.
                     ConfigurationRequest deviceConfiguration = new ConfigurationRequest(conregioergurationRegiongFile);
 
-                    if (_backgroundWorker.IsBusy)
-                        throw new InvalidOperationException("A configuration operation is already running.");
                     _backgroundWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(background_SetConfiguration);
                     _backgroundWorker.RunWorkerAsync(new SetConfigurationParams(comunicationManager, deviceConfiguration));
                 }
