@@ -72,20 +72,20 @@ namespace SerialServerManager
                 throw new InvalidOperationException("A configuration operation is already running.");
             if (fileName != string.Empty)
             {
-                FileStream conregioergurationRegiongFile = new FileStream(fileName, FileMode.Open, FileAccess.Read);
+                FileStream configurationFile = new FileStream(fileName, FileMode.Open, FileAccess.Read);
                 try
                 {
                     // The request is built from the file before the finally closes it, so the
                     // worker never uses the file stream. An empty name throws, while a null name
                     // reaches FileStream.
-                    ConfigurationRequest deviceConfiguration = new ConfigurationRequest(conregioergurationRegiongFile);
+                    ConfigurationRequest deviceConfiguration = new ConfigurationRequest(configurationFile);
 
                     _backgroundWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(background_SetConfiguration);
                     _backgroundWorker.RunWorkerAsync(new SetConfigurationParams(comunicationManager, deviceConfiguration));
                 }
                 finally
                 {
-                    conregioergurationRegiongFile.Close();
+                    configurationFile.Close();
                 }
             }
             else
@@ -157,30 +157,30 @@ namespace SerialServerManager
 
                 // Each block is serialized into its own stream, which is closed after its exchange
                 // even when the exchange throws.
-                MemoryStream generalSettingsStream = new MemoryStream();
+                MemoryStream settingsStream = new MemoryStream();
                 try
                 {
-                    GeneralSettings.ToStream(generalSettingsStream, setConfigurationParams.DeviceConfiguration.GeneralSettings);
+                    GeneralSettings.ToStream(settingsStream, setConfigurationParams.DeviceConfiguration.GeneralSettings);
                     // The counter and total returned by the device are not used when sending.
-                    communicationManager.Exchange(messageCounter, 1, generalSettingsStream, Common.TIMEOUT_SET_CONFIG_RECIEVE, out counter, out total);
+                    communicationManager.Exchange(messageCounter, 1, settingsStream, Common.TIMEOUT_SET_CONFIG_RECIEVE, out counter, out total);
                     ReportProgress(0, new BlockSentEventArgs(0, "General Settings"));
 
                 }
                 finally
                 {
-                    generalSettingsStream.Close();
+                    settingsStream.Close();
                 }
 
-                generalSettingsStream = new MemoryStream();
+                settingsStream = new MemoryStream();
                 try
                 {
-                    NetworkSettings.ToStream(generalSettingsStream, setConfigurationParams.DeviceConfiguration.NetworkSettings);
-                    communicationManager.Exchange(messageCounter, 2, generalSettingsStream, Common.TIMEOUT_SET_CONFIG_RECIEVE, out counter, out total);
+                    NetworkSettings.ToStream(settingsStream, setConfigurationParams.DeviceConfiguration.NetworkSettings);
+                    communicationManager.Exchange(messageCounter, 2, settingsStream, Common.TIMEOUT_SET_CONFIG_RECIEVE, out counter, out total);
                     ReportProgress(0, new BlockSentEventArgs(0, "Network Settings"));
                 }
                 finally
                 {
-                    generalSettingsStream.Close();
+                    settingsStream.Close();
                 }
                 
                 
@@ -191,44 +191,44 @@ namespace SerialServerManager
                     // may have gaps while the total stays the same.
                     if (setConfigurationParams.DeviceConfiguration.PortsSettings[i].SerialSettings != null)
                     {
-                        generalSettingsStream = new MemoryStream();
+                        settingsStream = new MemoryStream();
                         try
                         {
-                            SerialSettings.ToStream(generalSettingsStream, setConfigurationParams.DeviceConfiguration.PortsSettings[i].SerialSettings, i + 1);
-                            communicationManager.Exchange(messageCounter, (ushort)(i * 3 + 3), generalSettingsStream, Common.TIMEOUT_SET_CONFIG_RECIEVE, out counter, out total);
+                            SerialSettings.ToStream(settingsStream, setConfigurationParams.DeviceConfiguration.PortsSettings[i].SerialSettings, i + 1);
+                            communicationManager.Exchange(messageCounter, (ushort)(i * 3 + 3), settingsStream, Common.TIMEOUT_SET_CONFIG_RECIEVE, out counter, out total);
                             ReportProgress(0, new BlockSentEventArgs(0, string.Format("Serial Settings port {0}", i + 1)));
                         }
                         finally
                         {
-                            generalSettingsStream.Close();
+                            settingsStream.Close();
                         }
                     }
                     if (setConfigurationParams.DeviceConfiguration.PortsSettings[i].SocketSettings != null)
                     {
-                        generalSettingsStream = new MemoryStream();
+                        settingsStream = new MemoryStream();
                         try
                         {
-                            SocketSettings.ToStream(generalSettingsStream, setConfigurationParams.DeviceConfiguration.PortsSettings[i].SocketSettings, i + 1);
-                            communicationManager.Exchange(messageCounter, (ushort)(i * 3 + 4), generalSettingsStream, Common.TIMEOUT_SET_CONFIG_RECIEVE, out counter, out total);
+                            SocketSettings.ToStream(settingsStream, setConfigurationParams.DeviceConfiguration.PortsSettings[i].SocketSettings, i + 1);
+                            communicationManager.Exchange(messageCounter, (ushort)(i * 3 + 4), settingsStream, Common.TIMEOUT_SET_CONFIG_RECIEVE, out counter, out total);
                             ReportProgress(0, new BlockSentEventArgs(0, string.Format("Socket Settings port {0}", i + 1)));
                         }
                         finally
                         {
-                            generalSettingsStream.Close();
+                            settingsStream.Close();
                         }
                     }
                     if (setConfigurationParams.DeviceConfiguration.PortsSettings[i].AdvancedSettings != null)
                     {
-                        generalSettingsStream = new MemoryStream();
+                        settingsStream = new MemoryStream();
                         try
                         {
-                            AdvancedSettings.ToStream(generalSettingsStream, setConfigurationParams.DeviceConfiguration.PortsSettings[i].AdvancedSettings, i + 1);
-                            communicationManager.Exchange(messageCounter, (ushort)(i * 3 + 5), generalSettingsStream, Common.TIMEOUT_SET_CONFIG_RECIEVE, out counter, out total);
+                            AdvancedSettings.ToStream(settingsStream, setConfigurationParams.DeviceConfiguration.PortsSettings[i].AdvancedSettings, i + 1);
+                            communicationManager.Exchange(messageCounter, (ushort)(i * 3 + 5), settingsStream, Common.TIMEOUT_SET_CONFIG_RECIEVE, out counter, out total);
                             ReportProgress(0, new BlockSentEventArgs(0, string.Format("Advanced Settings port {0}", i + 1)));
                         }
                         finally
                         {
-                            generalSettingsStream.Close();
+                            settingsStream.Close();
                         }
                     }
                 }
@@ -249,7 +249,7 @@ namespace SerialServerManager
 
             // This empty stream is the request body for every block. It is closed only after
             // Disconnect.
-            MemoryStream generalSettingsStream = new MemoryStream();
+            MemoryStream requestStream = new MemoryStream();
             try
             {
                 IFramedCommunicationManager communicationManager = getConfigurationParams.CommunicationManager;
@@ -259,7 +259,7 @@ namespace SerialServerManager
                         // The first request carries counter 0 and block 1. The reply's max gives
                         // the block count the device will return, and every later request sends
                         // that count.
-                        Stream result = communicationManager.Exchange(counter, 1, generalSettingsStream, Common.TIMEOUT_GET_CONFIG_RECIEVE, out max, out total);
+                        Stream result = communicationManager.Exchange(counter, 1, requestStream, Common.TIMEOUT_GET_CONFIG_RECIEVE, out max, out total);
                         buffer = new byte[result.Length];
                         result.Read(buffer, 0, buffer.Length);
                         deviceConfiguration.Write(buffer, 0, buffer.Length);
@@ -269,7 +269,7 @@ namespace SerialServerManager
                         // overwrites it. When max is 0 or 1, only the first block is read.
                         for (ushort i = 2; i <= max; i++)
                         {
-                            result = communicationManager.Exchange(counter, i, generalSettingsStream, Common.TIMEOUT_GET_CONFIG_RECIEVE, out max, out total);
+                            result = communicationManager.Exchange(counter, i, requestStream, Common.TIMEOUT_GET_CONFIG_RECIEVE, out max, out total);
                             buffer = new byte[result.Length];
                             result.Read(buffer, 0, buffer.Length);
                             deviceConfiguration.Write(buffer, 0, buffer.Length);
@@ -286,7 +286,7 @@ namespace SerialServerManager
             }
             finally
             {
-                generalSettingsStream.Close();
+                requestStream.Close();
             }
         }
 
@@ -331,10 +331,10 @@ namespace SerialServerManager
             {
                 if (BlockSent != null)
                 {
-                    BlockSentEventArgs buss = (BlockSentEventArgs)e.UserState;
-                    buss.ProgressPercentage = e.ProgressPercentage;
+                    BlockSentEventArgs blockSentEventArgs = (BlockSentEventArgs)e.UserState;
+                    blockSentEventArgs.ProgressPercentage = e.ProgressPercentage;
 
-                    BlockSent(this, buss);
+                    BlockSent(this, blockSentEventArgs);
                 }
             }
         }

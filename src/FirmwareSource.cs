@@ -168,10 +168,10 @@ namespace SerialServerManager
 
             //Generetes the MD5 bytes
             Encoding.ASCII.GetBytes(PrivateLabel.GetPrivateLabel().ProductFamily);
-            byte[] passwordHash = cryptographyGenerator.ComputeHash(fileContentBytes);
+            byte[] fileHash = cryptographyGenerator.ComputeHash(fileContentBytes);
 
             //Gets it in HEX string format for compare it with the standard hash
-            string calculatedHexHash = Common.BytesToStrHex(passwordHash);
+            string calculatedHexHash = Common.BytesToStrHex(fileHash);
             string standardHexHash = GetStandardHash(binFileName);
 
             // Both hex strings are lower-cased so a checksum recorded in either case matches.

@@ -156,9 +156,9 @@ namespace SerialServerManager
             {
                 // Built on every read, so the folder path reflects the current private label
                 // settings each time.
-                FirmwareSource settings = new FirmwareSource(GetPrivateLabel());
+                FirmwareSource firmwareSource = new FirmwareSource(GetPrivateLabel());
 
-                return settings.FolderPath;
+                return firmwareSource.FolderPath;
             }
         }
 

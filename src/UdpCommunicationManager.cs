@@ -119,13 +119,13 @@ namespace SerialServerManager
             if (_udpClient != null)
             {
                 // 1. Convert data stream to bytes.
-                byte[] _dataBytes = new byte[data.Length];
+                byte[] dataBytes = new byte[data.Length];
                 // Reads from the stream's current position, so a stream not rewound before Send
                 // sends fewer bytes than its length, possibly none.
-                int _dataTransferred = data.Read(_dataBytes, 0, (int)data.Length);
+                int dataTransferred = data.Read(dataBytes, 0, (int)data.Length);
 
                 // 2. Send bytes.
-                _udpClient.Send(_dataBytes, _dataTransferred, _remoteEP);
+                _udpClient.Send(dataBytes, dataTransferred, _remoteEP);
             }
             else { throw new Exception("Can't Send DGRAM. Connection failed."); }
         }
@@ -138,10 +138,10 @@ namespace SerialServerManager
                 _udpClient.Client.ReceiveTimeout = timeout;
                 // The endpoint is overwritten with the actual sender, so a reply from any host on
                 // any port is accepted.
-                IPEndPoint _senderEP = new IPEndPoint(IPAddress.Any, _workPort);
+                IPEndPoint senderEP = new IPEndPoint(IPAddress.Any, _workPort);
 
                 // 1. Read stream.
-                byte[] bytes = _udpClient.Receive(ref _senderEP);
+                byte[] bytes = _udpClient.Receive(ref senderEP);
 
                 // 2. Convert stream to MemoryStream object and return it.
                 Stream receivedNetworkStream = new MemoryStream();

@@ -557,11 +557,11 @@ namespace SerialServerManager
                 return;
             }
 
-            string html = string.Empty;
+            string description = string.Empty;
 
             try
             {
-                html = _firmwareSource.GetDescriptionText(FirmwareFileComboBox.Text);
+                description = _firmwareSource.GetDescriptionText(FirmwareFileComboBox.Text);
                 // SelectionColor must be set before SelectedText is assigned, so the inserted text
                 // takes that color.
                 this.FirmwareDescriptionRichTextBox.SelectionColor = Color.Black;
@@ -571,12 +571,12 @@ namespace SerialServerManager
             {
                 // A description that cannot be read is replaced by the error text in red, and that
                 // file cannot be upgraded.
-                html = ex.Message;
+                description = ex.Message;
                 this.FirmwareDescriptionRichTextBox.SelectionColor = Color.Red;
                 UpgradeButton.Enabled = false;
             }
             
-            FirmwareDescriptionRichTextBox.SelectedText = html;
+            FirmwareDescriptionRichTextBox.SelectedText = description;
         }
 
 

@@ -330,9 +330,9 @@ namespace SerialServerManager
             double progress = 0;
             int currentPos = 0;
 
-            FirmwareSource upgrade = new FirmwareSource(PrivateLabel.GetPrivateLabel());
+            FirmwareSource firmwareSource = new FirmwareSource(PrivateLabel.GetPrivateLabel());
 
-            if (!upgrade.FilesExists(upgradeParams.FileName))
+            if (!firmwareSource.FilesExists(upgradeParams.FileName))
             {
                 throw new UpgradeEngineException(UpgradeEngineException.ERROR_CODE_FILES_NOT_FOUND);
             }
@@ -356,7 +356,7 @@ namespace SerialServerManager
 
             CheckedEventArgs chkFile;
 
-            if (upgrade.IsBinaryValid(upgradeParams.FileName))
+            if (firmwareSource.IsBinaryValid(upgradeParams.FileName))
             {
                 chkFile = new CheckedEventArgs();
                 chkFile.FileName = rcwriting.FileName;
