@@ -2545,9 +2545,7 @@ namespace SerialServerManager
         private void webUIForConfigutation_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
         {
             // F5 reloads the current web page through the refresh timer
-
-            const int VK_F5 = 0x74;
-            if (e.KeyValue == VK_F5 && e.Modifiers == Keys.None)
+            if (e.KeyCode == Keys.F5 && e.Modifiers == Keys.None)
             {
                 _RefreshWebPageTimer.Start();
             }

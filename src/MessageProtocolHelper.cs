@@ -61,7 +61,7 @@ namespace SerialServerManager
 
 		static readonly byte[] MESSAGE_TYPES = new byte[] 
 		{
-			0xAC,
+			Messages.Common.FUNC_CODE_SEARCH,
 			0xAB,
 			0xAA,
 			0xAD,
@@ -115,9 +115,12 @@ namespace SerialServerManager
 				}
 				catch (MessageProtocolHelperException mphe)
 				{
-					// Only codes 1, 8 and 7 are retried, and the frame is sent again each time. On
-					// the last attempt the exception is rethrown, so at most three sends happen.
-					if ((mphe.ErrorCode == 8 || mphe.ErrorCode == 7 || mphe.ErrorCode == 1)
+					// Only an invalid end byte, an invalid CRC and an empty reply are retried, and
+					// the frame is sent again each time. On the last attempt the exception is
+					// rethrown, so at most three sends happen.
+					if ((mphe.ErrorCode == MessageProtocolHelperException.RETURN_CODE_RECIEVE_INVALID_END_BYTE
+						|| mphe.ErrorCode == MessageProtocolHelperException.RETURN_CODE_RECIEVE_INVALID_CRC
+						|| mphe.ErrorCode == MessageProtocolHelperException.RETURN_CODE_ZERO_LENGTH)
 						&& retryNumber != (retryCount - 1))
 					{
 						// The stream is rewound so the resend reads the same payload again.
@@ -132,7 +135,7 @@ namespace SerialServerManager
 			}
 
 			if (retryNumber == retryCount)
-				throw new MessageProtocolHelperException(9);
+				throw new MessageProtocolHelperException(MessageProtocolHelperException.RETURN_CODE_UNEXPECTED);
 			
 			return response;
 		}
@@ -210,10 +213,10 @@ namespace SerialServerManager
 				// To avoid "continue" consideration of .Close ()
 				try
 				{
-					// An empty read counts as error 1, and Exchange retries on that code.
+					// An empty read is an error that Exchange retries.
 					if (data.Length == 0)
 					{
-						RaiseError(1);
+						RaiseError(MessageProtocolHelperException.RETURN_CODE_ZERO_LENGTH);
 						continue;
 					}
 
@@ -226,16 +229,16 @@ namespace SerialServerManager
 
 					if (buff[0] != MESSAGE_START_BYTE)
 					{
-						Trace.WriteLine(MessageProtocolHelperException.ERROR_MESSAGES[2]);
+						Trace.WriteLine(MessageProtocolHelperException.ERROR_MESSAGES[MessageProtocolHelperException.RETURN_CODE_RECIEVE_INVALID_START_BYTE]);
 						Trace.WriteLine(Common.BytesToStrHex(buff, 0, buff.Length, ", 0x"));
-						RaiseError(2);
+						RaiseError(MessageProtocolHelperException.RETURN_CODE_RECIEVE_INVALID_START_BYTE);
 						continue;
 					}
 
 					// A frame shorter than its header and trailer has no size or fields to read.
 					if (buff.Length < MESSAGE_PROTOCOL_BYTES_LENGTH)
 					{
-						RaiseError(3);
+						RaiseError(MessageProtocolHelperException.RETURN_CODE_RECIEVE_INVALID_FRAME_SIZE);
 						continue;
 					}
 
@@ -244,15 +247,15 @@ namespace SerialServerManager
 					// declare 25 - 5 - 3 = 17.
 					if (frameSize != (buff.Length - MESSAGE_CRC_OFFSET_FROM_END - MESSAGE_TYPE_OFFSET))
 					{
-						RaiseError(3);
+						RaiseError(MessageProtocolHelperException.RETURN_CODE_RECIEVE_INVALID_FRAME_SIZE);
 						continue;
 					}
 
 					if (buff[buff.Length - MESSAGE_END_BYTE_OFFSET_FROM_END] != MESSAGE_END_BYTE)
 					{
-						Trace.WriteLine(MessageProtocolHelperException.ERROR_MESSAGES[8]);
+						Trace.WriteLine(MessageProtocolHelperException.ERROR_MESSAGES[MessageProtocolHelperException.RETURN_CODE_RECIEVE_INVALID_END_BYTE]);
 						Trace.WriteLine(Common.BytesToTraceString(buff, 0, buff.Length));
-						RaiseError(8);
+						RaiseError(MessageProtocolHelperException.RETURN_CODE_RECIEVE_INVALID_END_BYTE);
 						continue;
 					}
 
@@ -272,7 +275,7 @@ namespace SerialServerManager
 							0,
 							buff.Length));
 
-						RaiseError(7);
+						RaiseError(MessageProtocolHelperException.RETURN_CODE_RECIEVE_INVALID_CRC);
 						continue;
 					}
 
@@ -282,7 +285,7 @@ namespace SerialServerManager
 					{
 						if (buff[MESSAGE_TYPE_OFFSET] == MESSAGE_TYPE_NACK)
 						{
-							RaiseError(4);
+							RaiseError(MessageProtocolHelperException.RETURN_CODE_RECIEVE_NACK);
 							continue;
 						}
 					}
@@ -291,7 +294,7 @@ namespace SerialServerManager
 					// to an earlier command is not taken as this one's.
 					if (buff[MESSAGE_RESPONSE_TYPE_OFFSET] != _requestFunctionCode)
 					{
-						RaiseError(5);
+						RaiseError(MessageProtocolHelperException.RETURN_CODE_RECIEVE_INVALID_RESPONSE_TYPE);
 						continue;
 					}
 
@@ -304,9 +307,9 @@ namespace SerialServerManager
 							0,
 							buff,
 							MESSAGE_MAC_OFFSET,
-							6))
+							MESSAGE_MAC_LENGTH))
 						{
-							RaiseError(6);
+							RaiseError(MessageProtocolHelperException.RETURN_CODE_RECIEVE_INVALID_MAC);
 							continue;
 						}
 					}

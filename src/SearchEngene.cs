@@ -451,9 +451,9 @@ namespace SerialServerManager
                             }
 
                         // Progress grows linearly across this address's share as the deadline
-                        // nears. The 10000 converts milliseconds to ticks. For example, with start
-                        // 25, part 25 and half the time left, this gives 25 + (25 - 12) = 38.
-                        progressPercentTemp = progressPercentStart + (progressPercentPart - (int)((timeToStop.Ticks - DateTime.Now.Ticks) * progressPercentPart / (Common.TIMEOUT_SEARCH_RECIEVE * 10000L)));
+                        // nears. For example, with start 25, part 25 and half the time left, this
+                        // gives 25 + (25 - 12) = 38.
+                        progressPercentTemp = progressPercentStart + (progressPercentPart - (int)((timeToStop.Ticks - DateTime.Now.Ticks) * progressPercentPart / (Common.TIMEOUT_SEARCH_RECIEVE * TimeSpan.TicksPerMillisecond)));
 
                         // A negative value from the calculation is clamped to the end of this
                         // share.
@@ -525,9 +525,9 @@ namespace SerialServerManager
                         catch (SocketException ex)
                         {
 							Trace.WriteLine(ex.Message + "SocketException.ErrorCode = " + ex.ErrorCode.ToString());
-                            // 10060 (timed out) and 10035 (would block) only mean no reply in this
-                            // slice, so listening continues. Any other socket error aborts.
-                            if ((ex.ErrorCode != 10060) && (ex.ErrorCode != 10035))
+                            // A timeout or a would-block only means no reply in this slice, so
+                            // listening continues. Any other socket error aborts.
+                            if ((ex.ErrorCode != (int)SocketError.TimedOut) && (ex.ErrorCode != (int)SocketError.WouldBlock))
                                 throw;
                         }
                     }
@@ -540,9 +540,9 @@ namespace SerialServerManager
             catch (SocketException ex)
             {
 				Trace.WriteLine(ex.Message);
-                // 10048 means the local discovery port is already in use. Other socket errors end
-                // this address's search silently.
-                if (ex.ErrorCode == 10048)
+                // The local discovery port is already in use. Other socket errors end this
+                // address's search silently.
+                if (ex.ErrorCode == (int)SocketError.AddressAlreadyInUse)
                     throw new Exception(string.Format(MSG_ERR_SOCKET_EXCEPTION_10048), ex);
             }
             catch (SecurityException ex)

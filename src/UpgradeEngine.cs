@@ -424,9 +424,9 @@ namespace SerialServerManager
                         }
                         catch (MessageProtocolHelperException ex)
                         {
-                            // Error code 7 reports a failed attempt and retries the same buffer;
+                            // An invalid CRC reports a failed attempt and retries the same buffer;
                             // the buffer position is not reset here, as Send reads from the start.
-                            if (ex.ErrorCode == 7)
+                            if (ex.ErrorCode == MessageProtocolHelperException.RETURN_CODE_RECIEVE_INVALID_CRC)
                             {
                                 rcwresult = new RecordWrittenEventArgs { FileName = upgradeParams.FileName };
                                 rcwresult.message = ex.Message;
@@ -436,9 +436,9 @@ namespace SerialServerManager
                                 continue;
                             }
                             else
-                                if (ex.ErrorCode == 4)
+                                if (ex.ErrorCode == MessageProtocolHelperException.RETURN_CODE_RECIEVE_NACK)
                                 {
-                                    // Error code 4 gives up on this record at once; setting i to
+                                    // A NACK gives up on this record at once; setting i to
                                     // the limit marks the record as failed below. Other protocol
                                     // errors propagate, and the finally still disconnects.
                                     i = MAX_RETRIVE_TO_SENT_COUNT;
