@@ -197,7 +197,6 @@ namespace SerialServerManager
             _progressTmr.Tick += new EventHandler(this.ProgressChanged);
             _progressTmr.Start();
 
-            Cursor defCursor = this.Cursor;
             this.Cursor = Cursors.WaitCursor;
             // The form stays disabled until AddVcomCompleted re-enables it.
             this.Enabled = false;

@@ -2288,7 +2288,6 @@ namespace SerialServerManager
                 dgvRow.DefaultCellStyle.Font = _rowFont;
             }
 
-            Font selectedFont = _selectedRowFont;
             if (ServersDataGridView.SelectedRows.Count > 0)
             {
                 //selected device
@@ -2318,7 +2317,7 @@ namespace SerialServerManager
                     ServersDataGridView.SelectedRows[0].DefaultCellStyle.SelectionForeColor = this._differentNetworkSelectedForeground;
                 }
 
-                ServersDataGridView.SelectedRows[0].DefaultCellStyle.Font = selectedFont;
+                ServersDataGridView.SelectedRows[0].DefaultCellStyle.Font = _selectedRowFont;
             }
         }
         /// ///////////////////////////////////////////////////////////

@@ -76,7 +76,6 @@ namespace SerialServerManager
         /// </summary>
         private void OnDoWork(object sender, DoWorkEventArgs e)
         {
-            BackgroundWorker worker = (BackgroundWorker)sender;
             BrowseFirmwareParams arg = (BrowseFirmwareParams)e.Argument;
 
             Browse(arg);

@@ -150,7 +150,6 @@ namespace SerialServerManager
         {
             get
             {
-                System.ComponentModel.Int32Converter converter = new System.ComponentModel.Int32Converter();
                 List<int> resultList = new List<int>();
 
                 if (_finalDictonary == null)
@@ -168,7 +167,7 @@ namespace SerialServerManager
                     int num;
                     if (Int32.TryParse(portStr, out num) == true)
                         if (resultList.Contains(num) == false)
-                            resultList.Add((int)num);
+                            resultList.Add(num);
                 }
 
                 return resultList;

@@ -360,7 +360,7 @@ namespace SerialServerManager
 		public void Send(Stream data)
 		{
 			// A single-frame message is sent as block 1 of 1.
-			Send((ushort)1, (ushort)1, data);
+			Send(1, 1, data);
 		}
 
 		public Stream Receive(int timeout)

@@ -248,7 +248,7 @@ namespace SerialServerManager
 					// serialize the object
 					SearchRequest.ToStream(requestData, requestMessage);
 					
-					((ICommunicationManager)communicator).Send(requestData);
+					communicator.Send(requestData);
 
 					// Set only after a non-empty reply arrives, so a timeout or an empty reply
 					// produces a single not-found report below.
@@ -279,8 +279,6 @@ namespace SerialServerManager
 								if (((deviceInfo.CompanyName == searchParams.PrivateLabel.CompanyName) || (searchParams.PrivateLabel.CompanyName == "*")) &&
 									((deviceInfo.ProductFamily == searchParams.PrivateLabel.ProductFamily) || (searchParams.PrivateLabel.ProductFamily == "*")))
 								{
-									DeviceManager devMng = DeviceManager.GetDeviceManager();
-
 									Device device;
 
 									// A reply over a serial link is kept as a serial device on the
@@ -401,7 +399,7 @@ namespace SerialServerManager
 			{
 				progressPercentStart = progressPercentStart + pausePart;
 
-				NetworkSearch(broadcastIP.ToString(), searchParams, worker, e, progressPercentStart, pausePart);
+				NetworkSearch(broadcastIP, searchParams, worker, e, progressPercentStart, pausePart);
 			}
 		}
 
@@ -435,7 +433,7 @@ namespace SerialServerManager
                     SearchRequest.ToStream(requestData, requestMessage);
 
                     // send our request to PROBE (UDP) -------------
-                    ((ICommunicationManager)communicator).Send(requestData);
+                    communicator.Send(requestData);
 
                     DateTime timeToStop = DateTime.Now.AddMilliseconds(Common.TIMEOUT_SEARCH_RECIEVE);
                     Trace.WriteLine("Search TimeToStop = " + timeToStop.ToString());

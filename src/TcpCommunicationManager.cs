@@ -204,7 +204,7 @@ namespace SerialServerManager
 					{
 						// The whole stream is copied from its start.
 						byte[] cmdChars = new byte[data.Length];
-						int cnt = (int) data.Read(cmdChars, 0, (int) data.Length);
+						int cnt = data.Read(cmdChars, 0, (int) data.Length);
 
 						// write the data
 						stream.Write(cmdChars, 0, cnt);
@@ -237,8 +237,6 @@ namespace SerialServerManager
 			var allData = new MemoryStream();
 			FirstDataRecievedEventArgs firstDataRecievedEventArgs;
 
-			Stream outStream = null;
-
 			if ((_tcpClient != null) && _tcpClient.Connected)
 			{
 				// Only bounds a blocking Read. The loop below enforces its own deadline because
@@ -250,7 +248,6 @@ namespace SerialServerManager
 
 				if (stream != null)
 				{
-					outStream = new MemoryStream();
 					var rcvBytes = new byte[Messages.Common.MESSAGE_MAX_LENGTH];
 
 					// the total byte count we rcv
@@ -503,7 +500,7 @@ namespace SerialServerManager
 					{
 						// write the data
 						byte[] cmdChars = new byte[data.Length];
-						int cnt = (int) data.Read(cmdChars, 0, (int) data.Length);
+						int cnt = data.Read(cmdChars, 0, (int) data.Length);
 						baseStream.Write(cmdChars, 0, cnt);
 
 						// flush for good measure
@@ -543,7 +540,6 @@ namespace SerialServerManager
 			{
 				_serialClient.ReadTimeout = timeout;
 
-				Stream outStream = new MemoryStream();
 				var rcvBytes = new byte[Messages.Common.MESSAGE_MAX_LENGTH];
 
 				// the total byte count we rcv

@@ -28,7 +28,7 @@ namespace SerialServerManager.Messages
             foreach (Enum tmp in Enum.GetValues(enumType))
             {
                 // The match ignores case. The first value whose description matches wins.
-                if (GetEnumsDescription((Enum)tmp).ToUpper() == enumDescription.ToUpper())
+                if (GetEnumsDescription(tmp).ToUpper() == enumDescription.ToUpper())
                     return tmp;
             }
             throw new Exception(String.Format("Element not found. Description: '{0}'. Enum type: '{1}'", enumDescription, enumType.ToString()));

@@ -36,7 +36,7 @@ namespace SerialServerManager.Messages{
 	        uint one = 0x00000001;
 
 	        //set WIDTH to 32
-	        WIDTH = (byte) 32;
+	        WIDTH = 32;
 
 	        // Select the most significant bit of the WIDTH-bit remainder.
 	        TOPBIT = one << (WIDTH - 1);
@@ -142,7 +142,7 @@ namespace SerialServerManager.Messages{
                 {
                     reflection |= (one << ((nBits - 1) - bit));
                 }
-                data = (uint)(data >> 1);
+                data = data >> 1;
             }
 
             return reflection;
